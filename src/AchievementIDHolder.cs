@@ -1,0 +1,19 @@
+[FENTATRA.General.Attributes.AssetFactoryMember(CategoryName=FENTATRA.General.Attributes.Categories.Identifiable)]
+public class AchievementIDHolder : UnityEngine.ScriptableObject {
+	[UnityEngine.SerializeField]
+	string ID;
+
+
+	public string AchievementID
+	{
+		get
+		{
+			return ID;
+		}
+		set
+		{
+			ID = value;
+		}
+	}
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace FENTATRA.House.Core.Audio
+{
+    /// <summary>
+    /// Holds no fields or behaviour.
+    /// </summary>
+    public class AudibleObjectSingleSound : MonoBehaviour
+    {
+    }
+}

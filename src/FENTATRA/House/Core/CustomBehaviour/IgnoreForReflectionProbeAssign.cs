@@ -1,0 +1,9 @@
+namespace FENTATRA.House.Core.CustomBehaviour
+{
+    /// <summary>
+    /// Marker component with no members; only its presence on an object carries meaning.
+    /// </summary>
+    public class IgnoreForReflectionProbeAssign : UnityEngine.MonoBehaviour
+    {
+    }
+}

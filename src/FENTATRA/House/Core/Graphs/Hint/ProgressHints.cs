@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using FENTATRA.General.Attributes;
+using UnityEngine;
+
+namespace FENTATRA.House.Core.Graphs.Hint {
+    [AssetFactoryMember(CategoryName = General.Attributes.Categories.Graphs)]
+    public class ProgressHints : ScriptableObject {
+        public List<Hint> Hints = new List<Hint>();
+    }
+}

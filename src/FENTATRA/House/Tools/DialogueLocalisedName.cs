@@ -1,0 +1,16 @@
+using UnityEngine;
+using FENTATRA.General.Attributes;
+
+namespace FENTATRA.House.Tools
+{
+    /// <summary>
+    /// Holds no data of its own.
+    /// </summary>
+    [AssetFactoryMember(CategoryName = FENTATRA.General.Attributes.Categories.Localisations)]
+    public class DialogueLocalisedName : ScriptableObject
+    {
+        public DialogueLocalisedName()
+        {
+        }
+    }
+}

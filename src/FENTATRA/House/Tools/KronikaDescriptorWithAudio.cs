@@ -1,0 +1,17 @@
+using FENTATRA.General.Attributes;
+using UnityEngine;
+
+namespace FENTATRA.House.Tools
+{
+    /// <summary>
+    /// Asset wrapping a single AudioClip.
+    /// </summary>
+    [AssetFactoryMember(CategoryName = FENTATRA.General.Attributes.Categories.Localisations)]
+    public class KronikaDescriptorWithAudio : ScriptableObject
+    {
+        public AudioClip audio;
+        public KronikaDescriptorWithAudio()
+        {
+        }
+    }
+}
