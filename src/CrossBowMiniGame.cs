@@ -243,6 +243,7 @@ public class CrossBowMiniGame : BaseMiniGame, IEndSnappingHandlerActionObject, I
                 // first.
                 if (Physics.Raycast(hit.point, -goPrefabArrow.transform.forward, out hit2, Mathf.Infinity, 1 << LayerMask.NameToLayer(Layers.CUSTOM_MINIGAME_LAYER)) && wineJugs.Any(p => p.hitCollider == hit2.collider))
                 {
+                    hit2.collider.gameObject.layer = 2;
                     StartCoroutine(destroyWineJug(hit.distance / shootingSpeedMS + 0.3f, wineJugs.Find(p => p.hitCollider == hit2.collider), goPrefabArrow));
                 }
             }

@@ -151,9 +151,9 @@ public class ElevatorWeightOutsideMiniGame : BaseMiniGame,
     {
         var ph = wli.weightLock.GetPhaseofAOFromStartToEnd();
 
-        // Docks only once the lock reaches the exact end of its travel; the docked flag stops the
-        // same lock from docking twice across repeated move callbacks.
-        if(ph == 1f && !wli.docked)
+        // Docks once the lock reaches the end of its travel (within float precision); the docked
+        // flag stops the same lock from docking twice across repeated move callbacks.
+        if(Mathf.Approximately(ph, 1f) && !wli.docked)
         {
             DockWeightLock(wli);
         }

@@ -13,8 +13,8 @@ namespace Tests
     {
         // The weight ring turning in quarters, two small weight locks sliding up to it from below (the lower one listed first,
         // the upper one on top of the stack) against a move boundary that stops them just past their track's end and the pop button to its right, ready half a unit higher, that ejects the
-        // lock docked at the ring's angle when pushed into its Pop zone.
-        static ElevatorWeightOutsideMiniGame Weights(out SnapNormalRotationActionObject ring, out SnapLinearBasicMovementCustomDefinedActionObject[] locks, out SnapLinearBasicMovementCustomDefinedActionObject pop)
+        // lock docked at the ring's angle when pushed into its Pop zone. The locks' tracks end at trackEnd.
+        static ElevatorWeightOutsideMiniGame Weights(out SnapNormalRotationActionObject ring, out SnapLinearBasicMovementCustomDefinedActionObject[] locks, out SnapLinearBasicMovementCustomDefinedActionObject pop, float trackEnd = -0.3f)
         {
             SnapNormalRotationActionObject r = null;
             var l = new SnapLinearBasicMovementCustomDefinedActionObject[2];
@@ -28,7 +28,7 @@ namespace Tests
                 {
                     Transform rack = Engine.Spawn<Transform>("Rack" + i);
                     Vector3 home = new Vector3(-1f + 1.4f * i, -1.4f, 0f);
-                    l[i] = Slider("Lock" + i, home, new Vector3(-1f + 1.4f * i, -0.3f, 0f), g, null, null);
+                    l[i] = Slider("Lock" + i, home, new Vector3(-1f + 1.4f * i, trackEnd, 0f), g, null, null);
                     Engine.Spawn<BoxCollider>("Stop" + i, b =>
                     {
                         b.size = new Vector3(0.6f, 0.1f, 1f);
@@ -67,6 +67,17 @@ namespace Tests
             Assert.Equal(-1.2f, pop.transform.position.y, 3);
             Slide(locks[0], new Vector3(-1f, 0.3f, 0f));
             Assert.True(Heard());
+        }
+
+        [Fact]
+        public void ElevatorWeightOutsideDocksALockPushedToATrackEndThatReadsJustBelowPhaseOne()
+        {
+            Engine.Fresh();
+            // The lock climbs from -1.4 in steps and stops at -0.5999999, a float's hair short of this end.
+            Weights(out var ring, out var locks, out var pop, -0.5999998f);
+            Enter();
+            Slide(locks[1], new Vector3(0.4f, 0.3f, 0f));
+            Assert.Same(ring.transform, locks[1].transform.parent);
         }
 
         [Fact]

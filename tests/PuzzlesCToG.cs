@@ -308,12 +308,12 @@ namespace Tests
             Assert.False(wheel.GetComponent<Collider>().enabled);
         }
 
-        // The crossbow below the camera shooting along +z at a wine jug, with ten arrows in its magazine, a lever that
-        // shoots while it is held in its Shoot zone and one that loads the crossbow in its Load zone (the stage's graph
-        // then sets the loaded value, as LOADED_CROSSBOW's graph does).
+        // The crossbow below the camera shooting along +z at a wine jug (or jugs, a unit apart, in line), with one jug
+        // more on the shelf, ten arrows in its magazine, a lever that shoots while it is held in its Shoot zone and one
+        // that loads the crossbow in its Load zone (the stage's graph then sets the loaded value, as LOADED_CROSSBOW's graph does).
         static List<Transform> arrows;
 
-        static CrossBowMiniGame CrossBow(ValueNode magazine, ValueNode barrel, out SnapNormalRotationActionObject lever, out SnapNormalRotationActionObject loader)
+        static CrossBowMiniGame CrossBow(ValueNode magazine, ValueNode barrel, out SnapNormalRotationActionObject lever, out SnapNormalRotationActionObject loader, int jugsInLine = 1)
         {
             SnapNormalRotationActionObject l = null, k = null;
             CrossBowMiniGame game = Puzzle<CrossBowMiniGame>(g =>
@@ -336,10 +336,13 @@ namespace Tests
                 Host.SetField(g, "prefabArrow", new GameObject("Arrow"));
                 Host.SetField(g, "arrows", arrows = Enumerable.Range(0, 10).Select(i => Engine.Spawn<Transform>("Arrow" + i)).ToList());
                 Host.SetField(g, "enviromentHitColliders", new List<Collider> { Engine.Spawn<BoxCollider>("Wall", null, null, new Vector3(0f, 0f, 20f)) });
-                BoxCollider jug = Engine.Spawn<BoxCollider>("Jug", null, null, new Vector3(0f, -1f, 3f));
-                jug.gameObject.layer = LayerMask.NameToLayer(Layers.CUSTOM_MINIGAME_LAYER);
-                Engine.Add(g, "wineJugs", new { hitCollider = jug, animWig = Engine.Spawn<Animator>("Wine"), activateTransform = Engine.Spawn<Transform>("Spilled"), barelValueNode = barrel });
-                Host.SetField(g, "wineJugsPresent", new List<Transform> { Engine.Spawn<Transform>("JugOnShelf") });
+                for (int i = 0; i < jugsInLine; i++)
+                {
+                    BoxCollider jug = Engine.Spawn<BoxCollider>("Jug" + i, null, null, new Vector3(0f, -1f, 3f + i));
+                    jug.gameObject.layer = LayerMask.NameToLayer(Layers.CUSTOM_MINIGAME_LAYER);
+                    Engine.Add(g, "wineJugs", new { hitCollider = jug, animWig = Engine.Spawn<Animator>("Wine"), activateTransform = Engine.Spawn<Transform>("Spilled" + i), barelValueNode = barrel });
+                }
+                Host.SetField(g, "wineJugsPresent", Enumerable.Range(0, jugsInLine + 1).Select(i => Engine.Spawn<Transform>("JugOnShelf" + i)).ToList());
             }, "LOADED_CROSSBOW", "BBT_NOT_LOADED", "BBT_NOT_ARROWS", "LAST_SHOT");
             lever = l;
             loader = k;
@@ -359,9 +362,27 @@ namespace Tests
             Turn(lever, 90f, 200);
             Assert.True(Heard("LAST_SHOT"));
             Assert.Equal(1f, barrel.Value);
-            Assert.Null(GameObject.Find("JugOnShelf"));
+            Assert.Null(GameObject.Find("JugOnShelf0"));
+            Assert.NotNull(GameObject.Find("JugOnShelf1"));
             Assert.All(arrows, a => Assert.False(a.gameObject.activeSelf));
             Assert.Equal(0f, lever.SignedTotalDeltaAngle);
+        }
+
+        [Fact]
+        public void CrossBowBreaksTwoJugsInLineAndCountsEachOnce()
+        {
+            Engine.Fresh();
+            ValueNode magazine = ScriptableObject.CreateInstance<ValueNode>();
+            CrossBow(magazine, ScriptableObject.CreateInstance<ValueNode>(), out var lever, out var loader, 2);
+            Enter();
+            Turn(loader, 90f);
+            magazine.Value = 1f;
+            Turn(lever, 90f, 200);
+            Assert.True(Heard("LAST_SHOT"));
+            Assert.Null(GameObject.Find("Jug0"));
+            Assert.Null(GameObject.Find("Jug1"));
+            Assert.Null(GameObject.Find("JugOnShelf1"));
+            Assert.NotNull(GameObject.Find("JugOnShelf2"));
         }
 
         [Fact]

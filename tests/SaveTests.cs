@@ -58,6 +58,8 @@ namespace Tests
             LoadChapter();
             Assert.Equal("Study", CurrentStage);
             Assert.Equal(1f, DoorOpen.Value);
+            Assert.Equal(1f, ChestOpen.Value);
+            Assert.Contains("ChestOpen\n1", File.ReadAllText(DataFile("Progress"), Encoding.Unicode));
             Assert.Equal(played, TimeAndCloudProgressManager.TotalTimePlayed());
             Assert.True(played >= 2f);
 

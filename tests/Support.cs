@@ -304,7 +304,7 @@ namespace Tests
             Host.SetField(m.GetComponent<TimeAndCloudProgressManager>(), "persistentTimeAndCloudProgressCounter", counter);
             PersistenceManager persistence = m.GetComponent<PersistenceManager>();
             persistence.prefixBlock = PersistenceManager.ChapterPrefix.CH1;
-            Host.SetField(persistence, "persistenceBlocks", new List<PersistenceBlock> { Block(Kind.TimeAndCloudProgress, counter), c.Progress, Block(Kind.LastVisitedStage, c.Graph) });
+            Host.SetField(persistence, "persistenceBlocks", new List<PersistenceBlock> { c.Progress, Block(Kind.TimeAndCloudProgress, counter), Block(Kind.LastVisitedStage, c.Graph) });
             Host.SetField(m.GetComponent<PauseManager>(), "controlAnimator", Panel("PausePanel", c.Ui));
             ControlAnimator bbt = Panel("BBTPanel", c.Ui, Text("BBTText", c.Ui));
             bbt.gameObject.SetActive(false);

@@ -78,9 +78,12 @@ namespace FENTATRA.House.Core.Managers
             }
 
             // Blocks are initialised before they are loaded; swapping these calls loads into
-            // blocks that are not set up yet.
+            // blocks that are not set up yet. Checkpoints are not reacted to meanwhile, so the
+            // loaded values do not save the half-loaded blocks over the saved ones.
+            if (CheckPointManager.Instance(true) != null) CheckPointManager.Instance().deactivateReceiveValueNodeChanges();
             PersistenceManager.Instance().initAllBlocks();
             PersistenceManager.Instance().loadAllBlocks();
+            if (CheckPointManager.Instance(true) != null) CheckPointManager.Instance().activateReceiveValueNodeChanges();
 
             // Instance(true) is checked first so scenes without a DiaryManager skip the diary
             // instead of failing.
