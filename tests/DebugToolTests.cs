@@ -68,41 +68,27 @@ namespace Tests
             Assert.Equal("ARGB32 3", memory.NumberOfTexturesText.text);
         }
 
-        // The debug panel prefab, with the object names the logging looks up.
-        static GameObject DebugPanel()
-        {
-            Transform canvas = new GameObject("DebugCanvas", typeof(RectTransform), typeof(Canvas)).transform;
-            Transform main = AddUI<RectTransform>("Pnl_Main", canvas);
-            AddUI<Button>("DEBUGUI", canvas);
-            AddUI<RectTransform>("Framerate Watcher", main);
-            AddUI<Button>("Btn_FPSCounter", main);
-            Transform logPanel = AddUI<RectTransform>("Pnl_LogginText", main);
-            AddUI<ScrollRect>("LogginTextScrollRect", logPanel);
-            AddUI<Text>("Txt_LoggingText", logPanel);
-            foreach (string button in new[] { "Btn_ClearLogginText", "Btn_FilerLogginText", "Btn_HideLogginText" })
-            {
-                AddUI<Button>(button, main);
-            }
-            AddUI<InputField>("Inp_FilerLogginText", main);
-            return canvas.gameObject;
-        }
-
         static void Click(string button)
         {
             GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
         }
 
         [Fact]
-        public void TheDebugPanelIsBuiltOnceAndItsButtonsToggleItsParts()
+        public void TheFirstLoggedLineBuildsTheDebugPanelOnceItsLogIsFilteredAndClearedAndItsButtonsToggleItsParts()
         {
             Engine.Fresh();
-            Host.RegisterPrefab("UI/Logging/DebugPanel/Canvas", DebugPanel);
             Logging logging = new GameObject("Logging").AddComponent<Logging>();
-            Button showDebug = AddUI<Button>("ShowDebug", null);
-            showDebug.onClick.AddListener(() => logging.createUI());
-            showDebug.onClick.Invoke();
-            showDebug.onClick.Invoke();
+            Logging.Log("door opened");
+            Logging.LogWarning("chest stuck");
             ScrollRect scroll = Object.FindObjectsOfType<ScrollRect>().Single();
+            Text text = GameObject.Find("Txt_LoggingText").GetComponent<Text>();
+            Assert.Contains("DEBUG | door opened", text.text);
+            Assert.Contains("DEBUG | chest stuck", text.text);
+            GameObject.Find("Inp_FilerLogginText").GetComponent<InputField>().text = "STUCK";
+            Click("Btn_FilerLogginText");
+            Assert.Matches(@"^<size=11><color=orange>\( .+ \) DEBUG \| chest stuck</color></size>$", text.text);
+            Click("Btn_ClearLogginText");
+            Assert.Equal("", text.text);
 
             GameObject main = GameObject.Find("Pnl_Main"), fps = GameObject.Find("Framerate Watcher"), log = GameObject.Find("Pnl_LogginText");
             Click("Btn_FPSCounter");
@@ -142,7 +128,7 @@ namespace Tests
                 Console.SetOut(oldOut);
                 Console.SetError(oldError);
             }
-            Assert.Matches(@"^<size=11><color=green>\( .+ \) SUCCESS \| saved</color></size>\r?\n$", output.ToString());
+            Assert.Matches(@"(?m)^<size=11><color=green>\( .+ \) SUCCESS \| saved</color></size>\r?$", output.ToString());
             Assert.Contains("<color=red>", errors.ToString());
             Assert.Contains("ERROR | door stuck", errors.ToString());
             Assert.Contains("<color=orange>( ", errors.ToString());

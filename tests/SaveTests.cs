@@ -92,33 +92,6 @@ namespace Tests
             Assert.Equal(1f, DoorOpen.Value);
         }
     
-        /// <summary>The debug panel that the logging builds from its prefab: named controls, found by name, and the rows of the save list.</summary>
-        static void RegisterDebugPanel()
-        {
-            Host.RegisterPrefab("UI/Logging/DebugPanel/Canvas", () =>
-            {
-                GameObject canvas = new GameObject("DebugCanvas", typeof(RectTransform), typeof(Canvas));
-                foreach (string name in new[] { "Btn_ClearLogginText", "Btn_FilerLogginText", "Btn_HideLogginText", "DEBUGUI", "Btn_FPSCounter", "Btn_Save", "RemoveALL", "Btn_Load" })
-                {
-                    Add<Button>(name, canvas.transform);
-                }
-                foreach (string name in new[] { "Pnl_LogginText", "Pnl_Main", "Framerate Watcher" })
-                {
-                    Add<RectTransform>(name, canvas.transform);
-                }
-                Add<Text>("Txt_LoggingText", canvas.transform);
-                Add<ScrollRect>("LogginTextScrollRect", canvas.transform);
-                Add<InputField>("Inp_FilerLogginText", canvas.transform);
-                Add<InputField>("Inp_SaveName", canvas.transform);
-                Add<Slider>("Sld_ResDownScaling", canvas.transform);
-                Add<RectTransform>("ElementOptions", Add<RectTransform>("LoadList", canvas.transform));
-                return canvas;
-            });
-            Host.RegisterPrefab("UI/Logging/DebugPanel/Button", () => Add<Text>("Label", Add<Button>("Button", null).transform).transform.parent.gameObject);
-            Host.RegisterPrefab("UI/Logging/DebugPanel/ButtonDel", () => new GameObject("ButtonDel", typeof(RectTransform), typeof(Button)));
-            Host.RegisterPrefab("UI/Logging/DebugPanel/HorLayout", () => new GameObject("HorLayout", typeof(RectTransform)));
-        }
-
         static void Press(string button)
         {
             GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
@@ -129,13 +102,10 @@ namespace Tests
         {
             Engine.Fresh();
             Profile("Anna");
-            RegisterDebugPanel();
             LoadChapter();
             DoorOpen.Value = 1;
             StageManager.Instance().SetNewStage(GameObject.Find("Study").GetComponent<StageControl>(), false, false, false);
             PersistenceManager.Instance().saveAllNeccesaryForSwitch();
-            FENTATRA.House.Debugging.Logging logging = Object.FindObjectOfType<FENTATRA.House.Debugging.Logging>();
-            logging.createUI();
             Press("Btn_Save");
             GameObject.Find("Inp_SaveName").GetComponent<InputField>().text = "Before the door";
             Press("Btn_Save");

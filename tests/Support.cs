@@ -37,13 +37,42 @@ namespace Tests
 {
     public static class Engine
     {
-        /// <summary>Ends what the last test left and gives this one an empty persistent data folder.</summary>
+        /// <summary>Ends what the last test left and gives this one an empty persistent data folder and the debug panel that the logging builds.</summary>
         public static string Fresh()
         {
             Host.Reset();
             string path = Path.Combine(Path.GetTempPath(), "house-tests", Guid.NewGuid().ToString("N"));
             Host.PersistentDataPath = path;
+            Host.RegisterPrefab("UI/Logging/DebugPanel/Canvas", DebugPanel);
+            Host.RegisterPrefab("UI/Logging/DebugPanel/Button", () => Add<Text>("Label", Add<Button>("Button", null).transform).transform.parent.gameObject);
+            Host.RegisterPrefab("UI/Logging/DebugPanel/ButtonDel", () => new GameObject("ButtonDel", typeof(RectTransform), typeof(Button)));
+            Host.RegisterPrefab("UI/Logging/DebugPanel/HorLayout", () => new GameObject("HorLayout", typeof(RectTransform)));
             return path;
+        }
+
+        /// <summary>The debug panel prefab, with the object names the logging looks up: the log text, its buttons and the frame counter in the main panel,
+        /// the chapter snapshots' controls and their save list beside it.</summary>
+        static GameObject DebugPanel()
+        {
+            Transform canvas = new GameObject("DebugCanvas", typeof(RectTransform), typeof(Canvas)).transform;
+            Transform main = AddUI<RectTransform>("Pnl_Main", canvas);
+            AddUI<RectTransform>("Framerate Watcher", main);
+            Transform logPanel = AddUI<RectTransform>("Pnl_LogginText", main);
+            AddUI<ScrollRect>("LogginTextScrollRect", logPanel);
+            AddUI<Text>("Txt_LoggingText", logPanel);
+            foreach (string button in new[] { "Btn_FPSCounter", "Btn_ClearLogginText", "Btn_FilerLogginText", "Btn_HideLogginText" })
+            {
+                AddUI<Button>(button, main);
+            }
+            AddUI<InputField>("Inp_FilerLogginText", main);
+            foreach (string button in new[] { "DEBUGUI", "Btn_Save", "RemoveALL", "Btn_Load" })
+            {
+                AddUI<Button>(button, canvas);
+            }
+            AddUI<InputField>("Inp_SaveName", canvas);
+            AddUI<Slider>("Sld_ResDownScaling", canvas);
+            AddUI<RectTransform>("ElementOptions", AddUI<RectTransform>("LoadList", canvas));
+            return canvas.gameObject;
         }
 
         /// <summary>A ScriptableObject asset with this name, as the editor makes them.</summary>

@@ -213,7 +213,8 @@ namespace FENTATRA.General.Debugging
 
         /// <summary>
         /// Bug-report entries skip the timestamp, colour and size markup and keep only "TAG |
-        /// text". Priority alone selects the Unity console channel.
+        /// text"; the others are also shown in the debug panel. Priority alone selects the Unity
+        /// console channel.
         /// </summary>
         private void DebugLog(string text, LoggingTagsEnum tag, LoggingPriorityEnum priority, bool bugReportLog = false, LoggingColorsEnum color = LoggingColorsEnum.DEFAULT, int size = 11)
         {
@@ -222,6 +223,7 @@ namespace FENTATRA.General.Debugging
             if (!bugReportLog)
             {
                 log = formatStringBySize(formatStringByColor("( " + DateTime.Now.ToLocalTime().ToString() + " ) " + tag.ToString() + " | " + text, color), size);
+                DebugLogUI(text, tag, priority, color, size);
             }
             else
             {
