@@ -135,6 +135,13 @@ public class EntranceGateMinigame : BaseMiniGame, IEndSnappingHandlerActionObjec
 
         foreach (var blockade in MGBlocades)
         {
+            foreach (var blockadePart in blockade.BlockadeParts)
+            {
+                foreach (var collider in blockadePart.CollidersToDeactivate)
+                {
+                    collider.enabled = true;
+                }
+            }
             blockade.Refresh();
         }
     }
