@@ -19,14 +19,11 @@ namespace FENTATRA.General.Helpers
             array = newArray;
         }
 
-        /// <summary>
-        /// Comparison uses the element's Equals, so each element must be non-null.
-        /// </summary>
         public static bool Contains<T>(T[] array, T item)
         {
             for (int i = 0; i < array.Length; i++)
             {
-                if (array[i].Equals(item))
+                if (object.Equals(array[i], item))
                 {
                     return true;
                 }
@@ -38,7 +35,7 @@ namespace FENTATRA.General.Helpers
         {
             for (int i = 0; i < array.Length; i++)
             {
-                if (array[i].Equals(value))
+                if (object.Equals(array[i], value))
                 {
                     return i;
                 }
