@@ -176,6 +176,16 @@ namespace FENTATRA.House.Core.Audio
             if (newClip != null)
             {
                 LoopClip = newClip;
+                if (_aSourceForLoop == null)
+                {
+                    _aSourceForLoop = gameObject.AddComponent<AudioSource>();
+                    _aSourceForLoop.hideFlags = HideFlags.HideInInspector;
+                    _aSourceForLoop.loop = true;
+                    _aSourceForLoop.playOnAwake = false;
+                    _aSourceForLoop.volume = 0f;
+                    _aSourceForLoop.spatialBlend = SpatialBlend;
+                    _aSourceForLoop.outputAudioMixerGroup = MonoSingleton<AudioMixerManager>.Instance(false).soundEffectsMixerGroup;
+                }
                 _aSourceForLoop.clip = LoopClip;
             }
         }
@@ -231,7 +241,7 @@ namespace FENTATRA.House.Core.Audio
         public void OnStartMovingActionObject(bool controlledByUser, BaseActionObject currentAO)
         {
             // Only one loop coroutine runs at a time. The reference is cleared when it ends.
-            if (readyToUse && AudioUpdateCoroutineRef == null)
+            if (readyToUse && AudioUpdateCoroutineRef == null && _aSourceForLoop != null)
             {
                 AudioUpdateCoroutineRef = CoreLoopCoroutine();
                 StartCoroutine(AudioUpdateCoroutineRef);
