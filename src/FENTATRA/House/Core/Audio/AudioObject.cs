@@ -69,6 +69,11 @@ namespace FENTATRA.House.Core.Audio
                 return;
             }
 
+            StopCoroutine("DeathTimer");
+            StopCoroutine("EndWithFadeOut");
+            StopCoroutine("FadeIn");
+            _fadeVolModificator = 1f;
+            _audioFinished = false;
             _FadeInTime = fadeInTime;
             _FadeOutOnStopTime = fadeOutOnStopTime;
             _ItemVolume = itemVolume;
@@ -77,8 +82,7 @@ namespace FENTATRA.House.Core.Audio
             _audioItemName = audioItemName;
             ObjectAudioSource.clip = audioClip;
 
-            // Reads the source field directly, so it relies on ObjectAudioSource being fetched on
-            // the line above.
+            // Reads the source through the ObjectAudioSource property.
             RefreshAudioSourceVolume();
 
             ObjectAudioSource.Play();
@@ -109,7 +113,7 @@ namespace FENTATRA.House.Core.Audio
 
         private void RefreshAudioSourceVolume()
         {
-            _objectAudioSource.volume = GetCurrentVolume();
+            ObjectAudioSource.volume = GetCurrentVolume();
         }
 
         private IEnumerator FadeIn()
