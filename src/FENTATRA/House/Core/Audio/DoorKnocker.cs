@@ -60,6 +60,7 @@ namespace FENTATRA.House.Core.Audio
             {
 				rotBefore = knockerAO.transform.localRotation;
 				rotCur = knockerAO.transform.localRotation;
+				coreRoutineElapsedTime = 0f;
 				coreRoutineRef = CoreLoopCoroutine();
 				StartCoroutine(coreRoutineRef);
 			}
