@@ -12,6 +12,7 @@ namespace UnityEngine.Video
     {
         CameraFarPlane = 0,
         CameraNearPlane = 1,
+        RenderTexture = 2,
         MaterialOverride = 3
     }
 

@@ -191,7 +191,7 @@ namespace FENTATRA.House.Core.CustomBehaviour {
                         break;
                     }
                 case HouseVideoRenderMode.UIMaterialOverride: {
-                        videoPlayer.renderMode = VideoRenderMode.MaterialOverride;
+                        videoPlayer.renderMode = VideoRenderMode.RenderTexture;
                         (videoTarget as Image).material = CreateVideoMaterial(
                             "VideoMaterialUI",
                             VIDEOMATERIAL_UI_SHADER);
