@@ -75,7 +75,8 @@ namespace FENTATRA.House.Core.Graphs.Logic
                 if (comp != null)
                 {
                     SnapNormalRotationActionObject snap = (comp.GetComponent<SnapNormalRotationActionObject>());
-                    angle += Mathf.Abs(snap.SignedTotalDeltaAngle);
+                    if (snap != null)
+                        angle += Mathf.Abs(snap.SignedTotalDeltaAngle);
                 }
             }
             
