@@ -75,8 +75,11 @@ Duration: <Ako je danne v parametri duration>
             // Both lookups happen once at start. Later changes to the IDs do not take effect until
             // the node is restarted.
             movingObject = ComponentsManager.Instance().TryGetIDComponent(objectToMove);
-            // The curve object must carry both BGCurve and BGCcMath components.
-            curveMath = ComponentsManager.Instance().TryGetIDComponent(curve).GetComponent<BGCurve>().GetComponent<BGCcMath>();
+            // The curve object carries both BGCurve and BGCcMath components; without them, or
+            // without the object, curveMath stays null and the update moves nothing.
+            var curveComponent = ComponentsManager.Instance().TryGetIDComponent(curve);
+            var bgCurve = curveComponent != null ? curveComponent.GetComponent<BGCurve>() : null;
+            curveMath = bgCurve != null ? bgCurve.GetComponent<BGCcMath>() : null;
         }
 
         public override void NodeExecutionUpdate(float deltaTime)
