@@ -67,6 +67,10 @@ namespace FENTATRA.House.Core.Graphs.Logic
 				{
 					baseActionObj = baseActionObject.gameObject.FindFirstParentComponent<BaseActionObject>();
 				}
+				if (baseActionObj == null)
+				{
+					return NodeSlotEnum.S1;
+				}
 
 				// With onlyDeactivateColliders set, the release and stop steps are skipped and
 				// only the colliders are turned off.
