@@ -80,9 +80,8 @@ namespace FENTATRA.House.Core.Graphs.Logic
                     {
                         Transform[] transforms;
                         // GetComponentsInChildren also returns the object's own Transform, so the
-                        // root is set a second time here; inactive children are left out by the
-                        // default overload.
-                        transforms = changingObject.GetComponentsInChildren<Transform>();
+                        // root is set a second time here; inactive children are included as well.
+                        transforms = changingObject.GetComponentsInChildren<Transform>(true);
                         foreach (Transform child in transforms)
                         {
                             child.gameObject.layer = layer;
