@@ -60,8 +60,8 @@ namespace FENTATRA.House.Core.Graphs.Logic
         Quaternion startObjectRotation;
 
         /// <summary>
-        /// elapsedTime is never reset in the shown code, so a second run of the same instance
-        /// continues from the value the first run left.
+        /// elapsedTime is reset at each start, so a second run of the same instance
+        /// begins again from zero.
         /// </summary>
         private float elapsedTime;
         IdentifiableComponent movingObject;
@@ -86,6 +86,7 @@ namespace FENTATRA.House.Core.Graphs.Logic
         {
             base.NodeExecutionStart(timeStart, signalINFlags, logic);
 
+            elapsedTime = 0.0f;
             movingObject = ComponentsManager.Instance(false).TryGetIDComponent(objectToMove);
             if (movingObject != null)
             {
