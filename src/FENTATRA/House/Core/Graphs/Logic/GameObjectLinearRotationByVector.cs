@@ -71,6 +71,7 @@ namespace FENTATRA.House.Core.Graphs.Logic
         public override void NodeExecutionStart(float timeStart, NodeSlotEnum signalINFlags, LogicHandler logic)
         {
             base.NodeExecutionStart(timeStart, signalINFlags, logic);
+            elapsedTime = 0.0f;
 
             // The start and end rotations are taken only once, when the node starts.
             rotatingObject = ComponentsManager.Instance(false).TryGetIDComponent(objectToRotate);
