@@ -70,6 +70,8 @@ namespace FENTATRA.House.Core.Graphs.Logic
         {
             base.NodeExecutionStart(timeStart, signalINFlags, logic);
 
+            elapsedTime = 0.0f;
+
             rotatingObject = ComponentsManager.Instance(false).TryGetIDComponent(objectToRotate);
 
             if (rotatingObject != null)
