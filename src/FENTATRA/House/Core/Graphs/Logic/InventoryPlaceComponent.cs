@@ -104,12 +104,12 @@ namespace FENTATRA.House.Core.Graphs.Logic
                 {
                     inventoryItemPlace.ItemToPlace = this.itemToPlace;
                     inventoryItemPlace.sendToCurrentStage = this.sendToCurrentStage;
-                    // An ID that resolves to no component makes gs null, and the GetComponent call
-                    // would then throw.
+                    // An ID that resolves to no component makes gs null, and the handler is then
+                    // cleared.
                     if(this.graphicalLogicHandlerID != null)
                     {
                         IdentifiableComponent gs = MonoSingleton<ComponentsManager>.Instance().TryGetIDComponent(this.graphicalLogicHandlerID);
-                        inventoryItemPlace.graphicalLogicHandler = gs.GetComponent<GraphicalLogicHandler>();
+                        inventoryItemPlace.graphicalLogicHandler = gs != null ? gs.GetComponent<GraphicalLogicHandler>() : null;
                     }
                     else
                     {
