@@ -89,7 +89,11 @@ namespace FENTATRA.House.Core.Graphs.Logic
 			// The component is looked up by ObjectID each time the node finishes, so it follows
 			// whatever object currently holds that ID.
 			IdentifiableComponent identifiableComponent = MonoSingleton<ComponentsManager>.Instance(false).TryGetIDComponent(objectID);
-			KeepDistInCamDirCamDep component = identifiableComponent.GetComponent<KeepDistInCamDirCamDep>();
+			KeepDistInCamDirCamDep component = (identifiableComponent != null) ? identifiableComponent.GetComponent<KeepDistInCamDirCamDep>() : null;
+			if (component == null)
+			{
+				return NodeSlotEnum.S1;
+			}
 			// When several toggles are on, the actions run in this fixed order: new values first,
 			// then cancel, then jump to the end position.
 			if (setValues)
