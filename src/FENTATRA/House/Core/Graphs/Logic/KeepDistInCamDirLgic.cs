@@ -62,6 +62,10 @@ namespace FENTATRA.House.Core.Graphs.Logic
 			base.NodeExecutionFinish();
 			// The target is resolved by ObjectID at finish time, not cached between runs.
 			IdentifiableComponent identifiableComponent = MonoSingleton<ComponentsManager>.Instance(false).TryGetIDComponent(objectID);
+			if (identifiableComponent == null)
+			{
+				return NodeSlotEnum.S1;
+			}
 			KeepDistInCamDir component = identifiableComponent.GetComponent<KeepDistInCamDir>();
 			if (cancelingTransition)
 			{
