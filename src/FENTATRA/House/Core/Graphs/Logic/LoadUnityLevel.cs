@@ -176,6 +176,8 @@ namespace FENTATRA.House.Core.Graphs.Logic
             base.NodeExecutionStart(timeStart, signalINFlags, logic);
             if (this.asyncLoad)
             {
+                this.LoadingPhase = LoadingPhaseEnum.Loading;
+                this.ElapsedTime = 0f;
                 if (this.loadSceneFromCurrentProfile)
                 {
                     Logging.LogError("NOT SUPPORTED ANYMORE");
