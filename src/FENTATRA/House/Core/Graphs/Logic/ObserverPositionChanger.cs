@@ -64,9 +64,11 @@ namespace FENTATRA.House.Core.Graphs.Logic
             IdentifiableComponent endPositionIC = MonoSingleton<ComponentsManager>.Instance().TryGetIDComponent(endPositionID);
             if (observerIC != null)
             {
-                // Unlike the other lookups, this component result is not null-checked before its
+                // Like the other lookups, this component result is null-checked before its
                 // fields are written.
                 var serverObserver = observerIC.GetComponent<ChangePositionServeObserver>();
+                if (serverObserver == null)
+                    return NodeSlotEnum.S1;
                 // An unresolved ID leaves the observer's previous value in place rather than
                 // clearing it.
                 if(objectToMoveIC != null)
