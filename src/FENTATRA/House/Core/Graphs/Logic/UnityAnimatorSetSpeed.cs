@@ -53,8 +53,7 @@ namespace FENTATRA.House.Core.Graphs.Logic
 		public override List<LogicTransition> SlotOut1 { get { return slotOut1; } set { slotOut1 = value; } }
 
 		/// <summary>
-		/// Never reset in this class, so a reused instance continues from the time already
-		/// accumulated.
+		/// Reset at each execution start, so a reused instance ramps again from zero.
 		/// </summary>
 		private float elapsedTime = 0f;
 
@@ -82,6 +81,7 @@ namespace FENTATRA.House.Core.Graphs.Logic
 		public override void NodeExecutionStart(float timeStart, NodeSlotEnum signalINFlags, LogicHandler logic)
 		{
 			base.NodeExecutionStart(timeStart, signalINFlags, logic);
+			elapsedTime = 0f;
 
 			// When the ID resolves to nothing, changingObject keeps whatever it held before, so
 			// update and finish act on that earlier Animator or do nothing if it is null.
@@ -90,7 +90,11 @@ namespace FENTATRA.House.Core.Graphs.Logic
 			if (changer != null)
 			{
 				changingObject = changer.GetComponent<Animator>();
-                if (startFromCurrentPositionSpeed)
+                if (changingObject == null)
+                {
+                    // No Animator on the object, so update and finish do nothing.
+                }
+                else if (startFromCurrentPositionSpeed)
                 {
                     // Captures the live speed so the ramp starts without a jump.
                     totalStartSpeed = changingObject.speed;
