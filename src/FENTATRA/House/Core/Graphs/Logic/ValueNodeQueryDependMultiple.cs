@@ -94,8 +94,12 @@ namespace FENTATRA.House.Core.Graphs.Logic
 
                     for (int i = 0; i < valueNodeList.Count; i++)
                     {
-                        // Entries are read without a null check, so every slot in the list must be
-                        // assigned.
+                        // An unassigned slot counts as not ready.
+                        if (valueNodeList.List[i] == null)
+                        {
+                            result = NodeSlotEnum.S2;
+                            break;
+                        }
                         bool valueNodeStatus = valueNodeList.List[i].GetValueAsBool;
                         bool dependencyStatus = DependStatus(valueNodeList.List[i].DependencyList);
 
@@ -116,6 +120,10 @@ namespace FENTATRA.House.Core.Graphs.Logic
 
                     for (int i = 0; i < valueNodeList.Count; i++)
                     {
+                        if (valueNodeList.List[i] == null)
+                        {
+                            continue;
+                        }
                         bool valueNodeStatus = valueNodeList.List[i].GetValueAsBool;
                         bool dependencyStatus = DependStatus(valueNodeList.List[i].DependencyList);
 
