@@ -311,10 +311,7 @@ namespace FENTATRA.House.Core.Graphs.Stage
                 {
                     CacheOnlyVisitableStages();
                 }
-                else
-                {
-                    result = CreateSaveDataForAtLeastOnceVisitableStages();
-                }
+                result = CreateSaveDataForAtLeastOnceVisitableStages();
             }
             else if (block == PersistenceBlock.GamePersistentBlock.PreviousVisitedStage)
             {
@@ -337,10 +334,7 @@ namespace FENTATRA.House.Core.Graphs.Stage
                 {
                     CacheOnlyVisitableStages();
                 }
-                else
-                {
-                    LoadDataForAtLeastOnceVisitableStages(data);
-                }
+                LoadDataForAtLeastOnceVisitableStages(data);
             }
             else if (block == PersistenceBlock.GamePersistentBlock.PreviousVisitedStage)
             {
@@ -361,10 +355,7 @@ namespace FENTATRA.House.Core.Graphs.Stage
                 {
                     CacheOnlyVisitableStages();
                 }
-                else
-                {
-                    InitStagesForAtLeastOnceVisit();
-                }
+                InitStagesForAtLeastOnceVisit();
             }
             else if (block == PersistenceBlock.GamePersistentBlock.PreviousVisitedStage)
             {
