@@ -289,6 +289,11 @@ namespace FENTATRA.House.Core.Graphs.Value
         // 檢查該節點底下所依賴的所有節點。
         private void checkDepedencyNodesValues(ValueNode root, List<String> sb, bool checkPointNodeValue)
         {
+            if (savedNodes.ContainsKey(root.NodeName))
+            {
+                return;
+            }
+
             // 需要先添加條件 - checkPoint為 true
             if (checkPointNodeValue)
             {
@@ -321,8 +326,8 @@ namespace FENTATRA.House.Core.Graphs.Value
                         // 若直屬節點沒有標記為 checkpoint，才會再往下走。
                         if (!pn.IsCheckPoint)
                         {
-                            // No visited set guards the walk, so a cycle of non-checkpoint nodes
-                            // recurses without end.
+                            // Nodes already recorded are not walked again, so a cycle of
+                            // non-checkpoint nodes ends.
                             checkDepedencyNodesValues(root.DependencyList[j], sb, checkPointNodeValue);
                         }
                     }
