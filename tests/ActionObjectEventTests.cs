@@ -317,6 +317,25 @@ namespace Tests
         }
 
         [Fact]
+        public void APressOnAChildColliderThatTheObjectRefusesLeavesItFreeForTheNextPress()
+        {
+            Engine.Fresh();
+            SnapLinearBasicMovementActionObject slider = null;
+            Play(stage =>
+            {
+                slider = Slider(stage, -2f);
+                Box("Knob", new Vector3(-2f, 0.4f, -0.6f), new Vector3(0.3f, 0.3f, 0.3f)).transform.SetParent(slider.transform, true);
+            });
+            Drag(new Vector3(-2f, 0.4f, -0.6f), new Vector3(1f, 0.4f, -0.6f));
+            Near(new Vector3(-2f, 0f, 0f), slider.transform.position);
+
+            Press(new Vector3(-2f, -0.2f, 0f));
+            MoveTo(new Vector3(1f, -0.2f, 0f));
+            Assert.True(slider.ControlByUser);
+            Release();
+        }
+
+        [Fact]
         public void RaycasterHandsNoObjectToThePointerWhileInputIsLockedAndLetsGoOfAllForAStageZoom()
         {
             Engine.Fresh();

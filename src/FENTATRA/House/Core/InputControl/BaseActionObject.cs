@@ -809,6 +809,10 @@ namespace FENTATRA.House.Core.InputControl
                         lastPointerID = int.MinValue;
                     }
                 }
+                else
+                {
+                    lastPointerID = int.MinValue;
+                }
             }
 
             // Recorded for every press, even refused ones or those from other pointers; the later
