@@ -193,15 +193,18 @@ namespace FENTATRA.House.Core.InputControl
         }
         public void ExitAllZones()
         {
-            // Each zone is resolved once from each dictionary, so listeners and HandleExitZone see
-            // every zone twice. The stored update delegates are called as exit delegates.
+            // Each zone is resolved once, so listeners and HandleExitZone see every zone once. No
+            // exit delegate is stored, so none is called here.
             foreach (KeyValuePair<BaseZone, BaseZone.ZoneDelegate> item in fixedUpdates)
             {
-                ResolveExitZone(item.Key, item.Value);
+                ResolveExitZone(item.Key, null);
             }
             foreach (KeyValuePair<BaseZone, BaseZone.ZoneDelegate> item in normalUpdates)
             {
-                ResolveExitZone(item.Key, item.Value);
+                if (!fixedUpdates.ContainsKey(item.Key))
+                {
+                    ResolveExitZone(item.Key, null);
+                }
             }
             // Clearing after both loops keeps the dictionaries from changing during enumeration.
             fixedUpdates.Clear();
