@@ -203,6 +203,10 @@ namespace FENTATRA.House.Core.InputControl
                         rigidBody.MovePosition(projPoint);
                     }
                 }
+                else
+                {
+                    lastSpeed = 0;
+                }
 
                 // The endpoint check runs every step, even one with no movement, so a body resting
                 // at a node can still switch lines.
