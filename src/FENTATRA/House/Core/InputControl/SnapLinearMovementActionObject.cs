@@ -323,7 +323,7 @@ namespace FENTATRA.House.Core.InputControl
         #endregion
 
         /// <summary>
-        /// Force mode keeps lastMovingVector and lastSpeed; only Normal mode clears them, so a
+        /// Force mode keeps lastMovingVector but clears lastSpeed; Normal mode clears both, so a
         /// later release impulse cannot reuse them.
         /// </summary>
         public override void stopObject(bool sleepRigidBody = false)
@@ -339,6 +339,7 @@ namespace FENTATRA.House.Core.InputControl
             else if (movingType == MovingType.Force)
             {
                 rigidBody.velocity = GeneralMath.VECTOR3_ZERO;
+                lastSpeed = 0f;
             }
 
             base.stopObject(sleepRigidBody);
