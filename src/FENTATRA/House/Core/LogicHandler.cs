@@ -56,6 +56,12 @@ namespace FENTATRA.House.Core
                 {
                     if (LogicNodeList[i].LogicNode == null)
                     {
+                        // A destroyed node still holds the flags it locked, so they are unlocked
+                        // before its entry is dropped.
+                        if (!object.ReferenceEquals(LogicNodeList[i].LogicNode, null))
+                        {
+                            MonoSingleton<LogicControllerManager>.Instance(false).unlockControl(LogicNodeList[i].LogicNode.controlFlags);
+                        }
                         LogicNodeList.RemoveAt(i);
                         i--;
                         continue;
