@@ -167,6 +167,10 @@ namespace Tests
             Assert.False(plane.activeSelf);
             Assert.True(reset.activeSelf);
             Assert.False(Cameras.OtherWorldCamera.enabled);
+
+            Engine.Signal(room, "jump");
+            Host.RunSeconds(0.5f);
+            Assert.True(Cameras.OtherWorldCamera.enabled);
         }
 
         static AudioItem Sound(string name, float length)

@@ -449,7 +449,7 @@ namespace FENTATRA.House.Core.Managers
             goFrontMask.transform.localPosition = GeneralMath.VECTOR3_ZERO;
             // The quad sits just past the near plane so it is not clipped and stays in front of
             // all scene geometry.
-            goFrontMask.transform.Translate(goFrontMask.transform.forward * (parent.nearClipPlane + 0.01f));
+            goFrontMask.transform.Translate(goFrontMask.transform.forward * (parent.nearClipPlane + 0.01f), Space.World);
 
             MeshFilter meshFilter = goFrontMask.GetComponent<MeshFilter>();
             Mesh frontMesh = new Mesh();
@@ -966,6 +966,7 @@ namespace FENTATRA.House.Core.Managers
                 }
             }
             RefreshEnabledStatusOtherWorldCamera(-1);
+            TimeJumpEffectCoroutine = null;
             otherWorldCameraReset.SetActive(true);
             timeChangeMainPlane.SetActive(false);
         }
