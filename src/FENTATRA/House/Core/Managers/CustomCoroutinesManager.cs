@@ -233,9 +233,9 @@ namespace FENTATRA.House.Core.Managers {
           if (worldRotation) {
             startRotX = Quaternion.AngleAxis(angleToChangeX, Vector3.right);
           } else {
-            // In local mode the axis is this manager's own transform axis, not the axis of
-            // rotationObject.
-            startRotX = Quaternion.AngleAxis(angleToChangeX, transform.right);
+            // In local mode the axis is rotationObject's own local axis, expressed in its parent
+            // space.
+            startRotX = Quaternion.AngleAxis(angleToChangeX, rotationObject.localRotation * Vector3.right);
           }
         }
 
@@ -249,7 +249,7 @@ namespace FENTATRA.House.Core.Managers {
           if (worldRotation) {
             startRotY = Quaternion.AngleAxis(angleToChangeY, Vector3.up);
           } else {
-            startRotY = Quaternion.AngleAxis(angleToChangeY, transform.up);
+            startRotY = Quaternion.AngleAxis(angleToChangeY, rotationObject.localRotation * Vector3.up);
           }
         }
 
@@ -263,7 +263,7 @@ namespace FENTATRA.House.Core.Managers {
           if (worldRotation) {
             startRotZ = Quaternion.AngleAxis(angleToChangeZ, Vector3.forward);
           } else {
-            startRotZ = Quaternion.AngleAxis(angleToChangeZ, transform.forward);
+            startRotZ = Quaternion.AngleAxis(angleToChangeZ, rotationObject.localRotation * Vector3.forward);
           }
         }
 
