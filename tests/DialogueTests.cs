@@ -118,6 +118,31 @@ namespace Tests
             Assert.False(dialogues.DialogueInProgress);
             Assert.Equal(0f, Talked.Value);
         }
+
+        [Fact]
+        public void ADialogueEndsWithoutALipSyncOnItsSpeakerAndACancelledReplayDoesNotFinish()
+        {
+            Engine.Fresh();
+            StartChapter(BuildDialogue);
+            DialogueManager dialogues = DialogueManager.Instance();
+            Object.DestroyImmediate(Voice.GetComponent<LipSync>());
+            StageManager.Instance().SendSignalToCurrentStage("Talk");
+            Host.RunSeconds(2.7f);
+            Tap();
+            Host.RunSeconds(2.2f);
+            Tap();
+            Host.RunFrames(2);
+            Assert.False(dialogues.DialogueInProgress);
+            Assert.Equal(1f, Talked.Value);
+
+            Talked.Value = 0;
+            StageManager.Instance().SendSignalToCurrentStage("Talk");
+            Host.RunSeconds(1f);
+            StageManager.Instance().SendSignalToCurrentStage("SkipTalk");
+            Host.RunFrames(2);
+            Assert.False(dialogues.DialogueInProgress);
+            Assert.Equal(0f, Talked.Value);
+        }
     
         /// <summary>The chronicle: nine scenes of video, voice and text, its arrows and the UI it moves under the canvas at start.</summary>
         static void BuildChronicle()

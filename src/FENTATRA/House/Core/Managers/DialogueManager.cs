@@ -397,6 +397,10 @@ namespace FENTATRA.House.Core.Managers
             m_TextComponent.color = new Color(1, 1, 1, 0);
             PlayerWantsToFastForwardDialogue = false;
             PlayerWantsToCancelDialogue = false;
+            foreach (var part in CurrentDialogue.DialogueParts)
+            {
+                part.isFinished = false;
+            }
             yield return new WaitForSeconds(DialogueOpeningAnimationClip.length);
             int partsCount = CurrentDialogue.DialogueParts.Count;
             for (int i = 0; i < partsCount; i++)
@@ -480,9 +484,12 @@ namespace FENTATRA.House.Core.Managers
                     StageManager.Instance().SendSignalToCurrentStage(CurrentDialogue.DialogueParts[i].PartForwardSignal);
                 }
 
-                // lipSComp is not null-checked here or at the end of the dialogue, unlike in
+                // lipSComp is null-checked here and at the end of the dialogue, as in
                 // stopCurrentDialog.
-                lipSComp.Stop(true);
+                if (lipSComp != null)
+                {
+                    lipSComp.Stop(true);
+                }
                 StageManager.Instance().SendSignalToCurrentStage(CurrentDialogue.DialogueParts[i].PartEndSignal);
                 // Marks the part done even when it was fast forwarded; checkFinishedDialogue
                 // relies on this flag.
@@ -521,7 +528,10 @@ namespace FENTATRA.House.Core.Managers
             }
 
             controlAnimator.DelayedClosePanel();
-            lipSComp.Stop(true);
+            if (lipSComp != null)
+            {
+                lipSComp.Stop(true);
+            }
 
             var signal = string.Empty;
             // The finished signal fires only when every part was marked finished and no cancel is
