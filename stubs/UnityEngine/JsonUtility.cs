@@ -84,7 +84,15 @@ namespace UnityEngine
             {
                 throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
             }
-            return JsonConvert.DeserializeObject(json, type, settings);
+            try
+            {
+                return JsonConvert.DeserializeObject(json, type, settings);
+            }
+            catch (JsonException e)
+            {
+                // The engine reports text that does not parse as an ArgumentException.
+                throw new ArgumentException("JSON parse error: " + e.Message, e);
+            }
         }
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)

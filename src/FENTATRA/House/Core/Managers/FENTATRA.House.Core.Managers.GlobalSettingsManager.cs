@@ -111,7 +111,14 @@ namespace FENTATRA.House.Core.Managers
                 string data = PersistenceHelper.loadData(path, out flag);
                 if (flag)
                 {
-                    this.currentGlobalSettings = JsonUtility.FromJson<SaveGlobalSettings>(data);
+                    try
+                    {
+                        this.currentGlobalSettings = JsonUtility.FromJson<SaveGlobalSettings>(data);
+                    }
+                    catch (ArgumentException)
+                    {
+                        this.currentGlobalSettings = null;
+                    }
                 }
                 // Covers both a missing file and JSON that deserialised to nothing: defaults come
                 // from the system language and default quality and are written back straight away.
