@@ -102,6 +102,23 @@ namespace Tests
         }
     
         [Fact]
+        public void HintsTurnedOffAndOnDuringTheHourglassStillUnlockTheNextLevel()
+        {
+            Engine.Fresh();
+            StartChapter();
+            Host.RunSeconds(2f);
+            HintManager.Instance().HintPressed();
+            Transform second = Buttons.GetChild(1);
+            Assert.True(second.GetComponent<RotatingHourGlass>().enabled);
+            HintManager.Instance().panelHintButtonEnabled(false);
+            HintManager.Instance().panelHintButtonEnabled(true);
+            Host.RunSeconds(2f);
+            HintManager.Instance().HintPressed();
+            Host.RunSeconds(4.1f);
+            Assert.True(second.GetComponentInChildren<Button>().interactable);
+        }
+
+        [Fact]
         public void NoHintIsOfferedWhenAllProgressIsDoneOrTheProfileTurnedHintsOff()
         {
             Engine.Fresh();

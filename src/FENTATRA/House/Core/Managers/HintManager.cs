@@ -178,6 +178,7 @@ namespace FENTATRA.House.Core.Managers
                 // Pending timers from an earlier state are stopped. CurrentHint is then cleared so
                 // prepareGUI rebuilds the buttons for whatever hint is active now.
                 StopAllCoroutines();
+                NewHintLevelTimerInProgress = false;
                 CurrentHint = null;
                 ControlAnimator.activateGUI();
                 prepareGUI();
