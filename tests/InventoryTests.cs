@@ -196,6 +196,12 @@ namespace Tests
             inventory.StopShowItem();
             Assert.False(namePanel.activeSelf);
             Assert.Equal("Hall", StageManager.Instance().GetCurrentStageControl().name);
+
+            Key.notDestroyPrefabOnHide = true;
+            inventory.ShowItemInSlot(0);
+            Assert.True(inventory.RemoveFromInventory(Key));
+            Assert.False(inventory.IsShowingItem);
+            Assert.Equal("Hall", StageManager.Instance().GetCurrentStageControl().name);
         }
 
         [Fact]

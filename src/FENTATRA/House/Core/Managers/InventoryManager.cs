@@ -397,7 +397,15 @@ namespace FENTATRA.House.Core.Managers
                 {
                     if (removeFromScene)
                     {
-                        GameObject.Destroy(invObject.instantiatePrefab);
+                        if (currentlyShowing == invObject)
+                        {
+                            StopShowItem();
+                        }
+
+                        if (currentlyShowing != invObject)
+                        {
+                            GameObject.Destroy(invObject.instantiatePrefab);
+                        }
                     }
                 }
 
