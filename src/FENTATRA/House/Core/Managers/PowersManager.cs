@@ -79,6 +79,7 @@ namespace FENTATRA.House.Core.Managers
             // TeleportTime. With the default linear curve, TeleportTime 3 and 1.5 s elapsed, the
             // rewind takes 1.5 s, so it lasts as long as the opening had already run.
             float remainingWithAnimationCurve = curveTransformWhenTPCanceled.Evaluate(TeleportElapsedTime / TeleportTime) * TeleportTime;
+            float startElapsedTime = TeleportElapsedTime;
 
             remainingTime = 0f;
             elapsedRemainingTime = 0f;
@@ -99,7 +100,7 @@ namespace FENTATRA.House.Core.Managers
                 elapsedRemainingTime = Mathf.Clamp01(remainingTime / remainingWithAnimationCurve);
 
                 //Update TP Time!
-                TeleportElapsedTime = teleportElapsedTime * (1f - elapsedRemainingTime);
+                TeleportElapsedTime = startElapsedTime * (1f - elapsedRemainingTime);
 
                 //Apply phase to all <<NOT TP>> shader values
                 foreach (Float_PairForShader anim in FloatShaderAnims)
