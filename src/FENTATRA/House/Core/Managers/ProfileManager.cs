@@ -271,7 +271,7 @@ namespace FENTATRA.House.Core.Managers {
 
             // The trimmed name is what gets validated, stored and compared, so " Bob " is saved as
             // "Bob" and counts as a duplicate of it.
-            string trimmedName = name.Trim();
+            string trimmedName = (name ?? string.Empty).Trim();
 
             if (string.IsNullOrEmpty(trimmedName))
             {
