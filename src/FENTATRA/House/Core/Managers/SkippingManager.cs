@@ -59,6 +59,7 @@ namespace FENTATRA.House.Core.Managers
             else
             {
                 skip_signal = string.Empty;
+                SafeStopskippingCoroutine();
                 controlAnimator.DelayedClosePanel(false, true);
                 MonoSingleton<HintManager>.Instance().playCurrentHintTimer();
                 // Apply idle timer on mobile
