@@ -254,6 +254,8 @@ namespace FENTATRA.House.Core.Managers
             // Stops any running transition first, so no coroutine touches the panels after they
             // are deactivated.
             StopAllCoroutines();
+            panelWithRemoveStacksIsClosing = false;
+            enableGraphicRaysters(true);
             while (uiStack.Count > 0)
             {
                 Animator anim = uiStack.Pop();
