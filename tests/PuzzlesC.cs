@@ -129,6 +129,9 @@ namespace Tests
             Slide(cart, new Vector3(0f, 1.2f, 0f), new Vector3(-1.2f, 1.2f, 0f), new Vector3(-1.2f, 0f, 0f), new Vector3(1.2f, 0f, 0f));
             Assert.Equal(180f, wheel.localEulerAngles.z, 1);
             Assert.True(Solved.GetValueAsBool);
+            Solved.Value = 0;
+            Host.RunFrames(3);
+            Assert.False(Solved.GetValueAsBool);
         }
 
         [Fact]

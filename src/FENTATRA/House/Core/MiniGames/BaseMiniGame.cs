@@ -52,7 +52,7 @@ namespace FENTATRA.House.Core.MiniGames
 
         protected virtual void CheckEndMiniGame()
         {
-            if (IsMiniGameFinished())
+            if (!minigameAlreadyFinished && IsMiniGameFinished())
             {
                 minigameAlreadyFinished = true;
                 if (receiveSignalHandler != null)
