@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -52,10 +53,14 @@ namespace Tests
             Assert.Equal("Hall", CurrentStage);
             StageManager.Instance().SetNewStage(GameObject.Find("Study").GetComponent<StageControl>(), false, false, false);
             Host.RunSeconds(2f);
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             Application.Quit();
             float played = TimeAndCloudProgressManager.TotalTimePlayed();
 
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
             LoadChapter();
+            CultureInfo.CurrentCulture = culture;
             Assert.Equal("Study", CurrentStage);
             Assert.Equal(1f, DoorOpen.Value);
             Assert.Equal(1f, ChestOpen.Value);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using FENTATRA.General.Debugging;
@@ -65,10 +66,9 @@ namespace FENTATRA.House.Core.Persistence
         /// <returns> string containing the time played </returns>
         public override string GetObjectDataForSaving(PersistenceBlock.GamePersistentBlock block = PersistenceBlock.GamePersistentBlock.TimeAndCloudProgress)
         {
-            // Uses the current culture for float.ToString; float.Parse on load also uses the
-            // current culture, so a profile saved under a different decimal separator fails to
-            // parse.
-            return string.Join(Environment.NewLine, new string[] { TimePlayed.ToString(), CloudProgress.ToString() });        
+            // Uses the invariant culture for float.ToString so the value reads back the same under
+            // any locale.
+            return string.Join(Environment.NewLine, new string[] { TimePlayed.ToString(CultureInfo.InvariantCulture), CloudProgress.ToString() });        
         }
 
         /// <summary>
@@ -96,7 +96,9 @@ namespace FENTATRA.House.Core.Persistence
             StringReader reader = new StringReader(data);
             try
             {
-                timePlayed = float.Parse(reader.ReadLine());
+                string timeLine = reader.ReadLine();
+                if (!float.TryParse(timeLine, NumberStyles.Float, CultureInfo.InvariantCulture, out timePlayed))
+                    timePlayed = float.Parse(timeLine);
                 cloudProgressReached = int.Parse(reader.ReadLine());
                 // Trailing data is only logged; the first two lines are still used.
                 string temp = reader.ReadToEnd();
