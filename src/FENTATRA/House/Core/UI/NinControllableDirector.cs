@@ -250,7 +250,10 @@ namespace FENTATRA.House.Core.UI
                     // Order, so this relies on Orders matching positions in the sorted list.
                     curSelectedIndex = index;
 
-                    SetControllableAndMarkTime();
+                    if (enable)
+                    {
+                        SetControllableAndMarkTime();
+                    }
                     allControllables[index].Highlighting(enable, false);
                 }
             }
@@ -354,6 +357,18 @@ namespace FENTATRA.House.Core.UI
         public void UnRegisterControllable(NinControllable controllable)
         {
             allControllables.Remove(controllable);
+
+            if (curSelectedIndex >= allControllables.Count)
+            {
+                if (selectionDisableCoroutine != null)
+                {
+                    StopCoroutine(selectionDisableCoroutine);
+                    selectionDisableCoroutine = null;
+                }
+
+                isControllableSelected = false;
+                InitIndexInDirector();
+            }
         }
 
         private void NpadButAorZR_Down_CursorDisabled()
@@ -469,7 +484,7 @@ namespace FENTATRA.House.Core.UI
                     functioning = true;
                 }
 
-                if (functioning)
+                if (functioning && IsValidControllableIndex(curSelectedIndex))
                 {
                     SetControllableAndMarkTime();
                     allControllables[curSelectedIndex].Highlighting(true, false);
