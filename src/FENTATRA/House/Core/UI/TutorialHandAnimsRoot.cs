@@ -176,6 +176,16 @@ namespace FENTATRA.House.Core.UI
 
         private void TutorialHandAnimsRoot_PauseStateChengedEvent(PauseManager.GameState gameState)
         {
+            if (this == null)
+            {
+                PauseManager pm = MonoSingleton<PauseManager>.Instance(true);
+                if (pm != null)
+                {
+                    pm.PauseStateChengedEvent -= TutorialHandAnimsRoot_PauseStateChengedEvent;
+                }
+                return;
+            }
+
             if (gameState == PauseManager.GameState.Paused)
             {
                 // While paused the root moves behind its siblings so the pause UI draws over it;
