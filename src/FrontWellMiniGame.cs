@@ -63,6 +63,7 @@ public class FrontWellMiniGame : FENTATRA.House.Core.MiniGames.BaseMiniGame, IEn
 
     private SnapsInfo currentSnapInfo;
     private bool finishRound = true;
+    private bool placementResolved = true;
 
     public override void Awake()
     {
@@ -297,12 +298,13 @@ public class FrontWellMiniGame : FENTATRA.House.Core.MiniGames.BaseMiniGame, IEn
             // Only snapping onto a known lock starts a round; other snap points are ignored.
             if (snapsInfo[i].finishSnap == current.getCurrentSnapInfoIfExist() as CustomSnapForCurvePoint)
             {
-                // Input stays locked for TOTAL_WAIT_FOR_UNLOCK (0.75 s), longer than the 0.5 s
-                // check in waitForRotationLock, so the check runs before control returns.
+                // Input stays locked for at least TOTAL_WAIT_FOR_UNLOCK (0.75 s) and until the
+                // check in waitForRotationLock has run, so the check runs before control returns.
                 MonoSingleton<LogicControllerManager>.Instance(false).LockEverything();
                 StartCoroutine(waitForFinishAndUnlock());
                 // Blocks new rounds until waitForFinishAndUnlock clears it.
                 this.finishRound = false;
+                this.placementResolved = false;
                 current.deactivateAO(true, true, true);
                 currentSnapInfo = snapsInfo[i];
            
@@ -329,11 +331,17 @@ public class FrontWellMiniGame : FENTATRA.House.Core.MiniGames.BaseMiniGame, IEn
         {
             resetMiniGame(current);
         }        
+        placementResolved = true;
     }
 
     IEnumerator waitForFinishAndUnlock()
     {
         yield return new WaitForSeconds(TOTAL_WAIT_FOR_UNLOCK);
+
+        while (!placementResolved)
+        {
+            yield return null;
+        }
 
         MonoSingleton<LogicControllerManager>.Instance(false).UnlockEverything();
         checkStateMiniGame();

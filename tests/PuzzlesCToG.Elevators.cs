@@ -293,6 +293,19 @@ namespace Tests
         }
 
         [Fact]
+        public void FrontWellTurnsTheLockOfARingThatGlidesIntoItSlowly()
+        {
+            Engine.Fresh();
+            Well(out var rings);
+            Enter();
+            rings[0].snapSpeed = 0.03f;
+            Slide(rings[0], new Vector3(-2.4f, 0.66f, 0f));
+            Host.RunSeconds(3f);
+            Assert.Equal(0.8f, rings[0].transform.position.y, 3);
+            Assert.Equal(25f, GameObject.Find("Lock0").transform.localEulerAngles.y, 1);
+        }
+
+        [Fact]
         public void FrontWellWrongSeatSendsBackEveryRingPlacedSoFar()
         {
             Engine.Fresh();
