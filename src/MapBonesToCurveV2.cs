@@ -22,15 +22,21 @@ public class MapBonesToCurveV2 : MonoBehaviour
         BGCcMath math = curve.gameObject.AddComponent<BGCcMath>();
         math.Fields = BGCurveBaseMath.Fields.PositionAndTangent;
         ListOfDistRatios.Clear();
+        // Only the cursors created below are kept, one for each ratio.
+        cursors = new BGCcCursor[boneCount];
         float totalDist = 0;
-        // The ratios are measured against the straight line from the first to the last bone, so
-        // for a bent chain the last ratio is above 1. Fewer than two bones make this zero and the
-        // ratios NaN.
-        float distBetweenBones = Vector3.Distance(ListOfBones[0].transform.position, ListOfBones[ListOfBones.Count - 1].transform.position);
+        // The ratios are measured against the path length along the whole chain, so the last
+        // ratio is 1. Fewer than two bones make this zero and the ratios NaN.
+        float distBetweenBones = 0;
+        for (int i = 1; i < ListOfBones.Count; i++)
+        {
+            distBetweenBones += Vector3.Distance(ListOfBones[i - 1].transform.position, ListOfBones[i].transform.position);
+        }
 
         for (int i = 0; i < ListOfBones.Count; i++)
         {
             BGCcCursor newCursor = curve.gameObject.AddComponent<BGCcCursor>();
+            cursors[i] = newCursor;
             if (i == 0)
             {
                 totalDist = 0;
@@ -63,9 +69,6 @@ public class MapBonesToCurveV2 : MonoBehaviour
             objectRotate.OffsetAngle = rotateOffsetAngle;
             objectRotate.SetParent(newCursor);
         }
-        // This collects every cursor on the curve, including ones that were already there, so it
-        // can hold more cursors than there are ratios.
-        cursors = curve.GetComponents<BGCcCursor>();
     }
     /// <summary>
     /// The ratios are reapplied every frame, so edits to ListOfDistRatios show right away.
