@@ -47,11 +47,15 @@ public class RealtimeLightChanger : MonoBehaviour
     #region Variables
 
     /// <summary>
-    /// SmoothDamp velocity state; position and rotation share one float across all three axes, so
-    /// each axis's call overwrites the velocity left by the previous axis.
+    /// SmoothDamp velocity state; position and rotation keep one float per axis, so each axis
+    /// damps independently of the others.
     /// </summary>
     float velocityRotation = 0.3f;
+    float velocityRotationY = 0.3f;
+    float velocityRotationZ = 0.3f;
     float velocityPosition = 0.3f;
+    float velocityPositionY = 0.3f;
+    float velocityPositionZ = 0.3f;
     float velocityIntensity = 0.3f;
 
     Light light;
@@ -162,7 +166,7 @@ public class RealtimeLightChanger : MonoBehaviour
             {
                 if (!linearMovingPosition)
                 {
-                    transform.localPosition = new Vector3(Mathf.SmoothDamp(transform.localPosition.x, newPosition.x, ref velocityPosition, newSmoothTimePosition), Mathf.SmoothDamp(transform.localPosition.y, newPosition.y, ref velocityPosition, newSmoothTimePosition), Mathf.SmoothDamp(transform.localPosition.z, newPosition.z, ref velocityPosition, newSmoothTimePosition));
+                    transform.localPosition = new Vector3(Mathf.SmoothDamp(transform.localPosition.x, newPosition.x, ref velocityPosition, newSmoothTimePosition), Mathf.SmoothDamp(transform.localPosition.y, newPosition.y, ref velocityPositionY, newSmoothTimePosition), Mathf.SmoothDamp(transform.localPosition.z, newPosition.z, ref velocityPositionZ, newSmoothTimePosition));
                 }
                 else
                 {
@@ -181,21 +185,21 @@ public class RealtimeLightChanger : MonoBehaviour
             {
                 if (!linearMovingRotation)
                 {
-                    // eulerAngles come back in 0..360, so a target outside that range, such as a
-                    // negative offset, can be chased the long way round.
-                    transform.localRotation = Quaternion.Euler(new Vector3(Mathf.SmoothDamp(transform.localRotation.eulerAngles.x, newRotation.x, ref velocityRotation, newSmoothTimeRotation), Mathf.SmoothDamp(transform.localRotation.eulerAngles.y, newRotation.y, ref velocityRotation, newSmoothTimeRotation), Mathf.SmoothDamp(transform.localRotation.eulerAngles.z, newRotation.z, ref velocityRotation, newSmoothTimeRotation)));
+                    // eulerAngles come back in 0..360, so each axis takes the shorter way to its
+                    // target, which also reaches a negative offset.
+                    transform.localRotation = Quaternion.Euler(new Vector3(Mathf.SmoothDampAngle(transform.localRotation.eulerAngles.x, newRotation.x, ref velocityRotation, newSmoothTimeRotation), Mathf.SmoothDampAngle(transform.localRotation.eulerAngles.y, newRotation.y, ref velocityRotationY, newSmoothTimeRotation), Mathf.SmoothDampAngle(transform.localRotation.eulerAngles.z, newRotation.z, ref velocityRotationZ, newSmoothTimeRotation)));
                 }
                 else
                 {
                     transform.localRotation = Quaternion.Euler(new Vector3(
-                    Mathf.MoveTowards(transform.localRotation.eulerAngles.x, newRotation.x, newSmoothTimeRotation * Time.deltaTime),
-                    Mathf.MoveTowards(transform.localRotation.eulerAngles.y, newRotation.y, newSmoothTimeRotation * Time.deltaTime),
-                    Mathf.MoveTowards(transform.localRotation.eulerAngles.z, newRotation.z, newSmoothTimeRotation * Time.deltaTime)));
+                    Mathf.MoveTowardsAngle(transform.localRotation.eulerAngles.x, newRotation.x, newSmoothTimeRotation * Time.deltaTime),
+                    Mathf.MoveTowardsAngle(transform.localRotation.eulerAngles.y, newRotation.y, newSmoothTimeRotation * Time.deltaTime),
+                    Mathf.MoveTowardsAngle(transform.localRotation.eulerAngles.z, newRotation.z, newSmoothTimeRotation * Time.deltaTime)));
                 }
 
-                // Compares raw Euler triples, so an equivalent orientation written with different
-                // angles does not count as reached.
-                if (Vector3.Distance(transform.localRotation.eulerAngles, newRotation) < 0.001)
+                // Compares orientations, so an equivalent orientation written with different
+                // angles counts as reached.
+                if (Quaternion.Angle(transform.localRotation, Quaternion.Euler(newRotation)) < 0.001)
                 {
                     setNewRotation();
                     newSmoothTimeRotation = getNewSmoothTime(fromSmoothTimeRotation, toSmoothTimeRotation);
