@@ -29,9 +29,9 @@ public class SphereMiniGame : BaseMiniGame, IStartSnappingHandlerActionObject, I
         {
             // The up ring must sit at -120 or its equivalent 240, and the down ring at -180 or
             // 180.
-            if (upCircle.getCurrentSnapInfoIfExist().snapAngle == -120f || upCircle.getCurrentSnapInfoIfExist().snapAngle == 240f)
+            if (upCircle.getCurrentSnapInfoIfExist() != null && (upCircle.getCurrentSnapInfoIfExist().snapAngle == -120f || upCircle.getCurrentSnapInfoIfExist().snapAngle == 240f))
             {
-                if (downCircle.getCurrentSnapInfoIfExist().snapAngle == -180f || downCircle.getCurrentSnapInfoIfExist().snapAngle == 180f)
+                if (downCircle.getCurrentSnapInfoIfExist() != null && (downCircle.getCurrentSnapInfoIfExist().snapAngle == -180f || downCircle.getCurrentSnapInfoIfExist().snapAngle == 180f))
                 {
                     toRet = true;
                 }
