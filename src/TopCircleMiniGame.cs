@@ -190,6 +190,10 @@ public class TopCircleMiniGame : BaseMiniGame, IEndSnappingHandlerActionObject, 
                 {
                     this.finishJaws[i].finishZone.ColliderComponent.enabled = enable;
                 }
+                else
+                {
+                    this.finishJaws[i].snapZone.ColliderComponent.enabled = enable;
+                }
             }
             else
             {

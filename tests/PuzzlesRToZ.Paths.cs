@@ -212,6 +212,10 @@ namespace Tests
             Engine.AssertNear(new Vector3(-0.5f, -0.8f, 0f), stones[0].transform.position);
             Assert.Same(GameObject.Find("finish jaw0 root").transform, GameObject.Find("stone root0").transform.parent);
             Assert.False(Solved);
+            TopCircleMiniGame game = Object.FindObjectOfType<TopCircleMiniGame>();
+            game.exitMiniGame();
+            game.enterMiniGame();
+            Assert.True(GameObject.Find("finish jaw0 snap").GetComponent<Collider>().enabled);
 
             PuzzleRig.Slide(stones[1], new Vector3(0.5f, -0.9f, 0f));
             Host.RunSeconds(1f);
