@@ -641,7 +641,9 @@ public class ZodiacPlanetsMiniGame : BaseMiniGame, IEnterTriggerZoneHandleAction
         bool returnValue = LeftBotPlanetCover.CoverCurrentAngle == LeftBotPlanetCover.CoverFinalAngle &&
            RightBotPlanetCover.CoverCurrentAngle == RightBotPlanetCover.CoverFinalAngle &&
            RightTopPlanetCover.CoverCurrentAngle == RightTopPlanetCover.CoverFinalAngle &&
-           LeftTopPlanetCover.CoverCurrentAngle == LeftTopPlanetCover.CoverFinalAngle;
+           LeftTopPlanetCover.CoverCurrentAngle == LeftTopPlanetCover.CoverFinalAngle &&
+           !LeftBotPlanetCover.InRotation && !RightBotPlanetCover.InRotation &&
+           !RightTopPlanetCover.InRotation && !LeftTopPlanetCover.InRotation;
 
         // Stops any rotation coroutines still running and releases the control locks they held, so
         // movement between stages is not left blocked.
