@@ -67,9 +67,9 @@ namespace FENTATRA.House.Core.Graphs.Logic
                 {
                     baseActionObject = comp.gameObject.FindFirstParentComponent<BaseActionObject>();
                 }
-                // The fallback result is used without a null check, so the object or one of its
-                // parents must carry a BaseActionObject.
-                baseActionObject.enabledAllRigidBodyColliders(true);
+                // Without a BaseActionObject on the object or its parents nothing is enabled.
+                if (baseActionObject != null)
+                    baseActionObject.enabledAllRigidBodyColliders(true);
 
             }
 
