@@ -404,7 +404,7 @@ namespace FENTATRA.House.Core.InputControl
                     {
                         if (Vector3.Dot(potentialDragVector, rigidBody.velocity) > 0)
                         {
-                            potentialDragVector = Quaternion.AngleAxis(Vector3.SignedAngle(rigidBody.velocity, potentialDragVector, getMovingVector(transformDirection)), getMovingVector(transformDirection)) * potentialDragVector;
+                            potentialDragVector = Quaternion.AngleAxis(Vector3.SignedAngle(potentialDragVector, rigidBody.velocity, getMovingVector(transformDirection)), getMovingVector(transformDirection)) * potentialDragVector;
                         }
                         else
                         {
