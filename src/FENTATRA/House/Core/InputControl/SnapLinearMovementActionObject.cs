@@ -379,10 +379,10 @@ namespace FENTATRA.House.Core.InputControl
                         {
                             // When the drag direction broadly matches the current velocity, the
                             // direction is rotated about the chosen axis by the signed angle from
-                            // velocity to drag.
+                            // drag to velocity.
                             if (Vector3.Dot(movingVector, rigidBody.velocity) > 0)
                             {
-                                movingVector = Quaternion.AngleAxis(Vector3.SignedAngle(rigidBody.velocity, movingVector, getMovingVector(transformDirection)), getMovingVector(transformDirection)) * movingVector;
+                                movingVector = Quaternion.AngleAxis(Vector3.SignedAngle(movingVector, rigidBody.velocity, getMovingVector(transformDirection)), getMovingVector(transformDirection)) * movingVector;
                             }
                             else
                             {
