@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Diagnostics;
 using UnityEngine;
 using FENTATRA.General.Attributes;
@@ -97,10 +98,12 @@ namespace FENTATRA.House.Core.Graphs.Value
                     for (int i = 0; i < nodeCount; ++i)
                     {
                         string nodeName = nodeDatas.ReadLine();
-                        // float.Parse follows the current culture, as does Value.ToString() when
-                        // saving, so text must be read back under the same culture it was written
-                        // with.
-                        float nodeValue = float.Parse(nodeDatas.ReadLine());
+                        // Values are written in the invariant culture; text written by an older
+                        // save in the current culture is still read.
+                        string valueLine = nodeDatas.ReadLine();
+                        float nodeValue;
+                        if (!float.TryParse(valueLine, NumberStyles.Float, CultureInfo.InvariantCulture, out nodeValue))
+                            nodeValue = float.Parse(valueLine);
                         // Names with no matching node are skipped, and nodes missing from the text
                         // keep their InitValue from the reset above.
                         ValueNode osn = FindValueNodeByName(nodeName);
@@ -234,7 +237,7 @@ namespace FENTATRA.House.Core.Graphs.Value
                     if (ValueNodes[i] != null && !string.IsNullOrEmpty(ValueNodes[i].NodeName))
                     {
                         sb.Add(ValueNodes[i].NodeName);
-                        sb.Add(ValueNodes[i].Value.ToString());
+                        sb.Add(ValueNodes[i].Value.ToString(CultureInfo.InvariantCulture));
                     }
                 }
             }
@@ -300,7 +303,7 @@ namespace FENTATRA.House.Core.Graphs.Value
                 if (addToSaveDictionary(root.NodeName, root.Value.ToString()))
                 {
                     sb.Add(root.NodeName);
-                    sb.Add(root.Value.ToString());
+                    sb.Add(root.Value.ToString(CultureInfo.InvariantCulture));
                 }
             }
             else if (!checkPointNodeValue)
@@ -310,7 +313,7 @@ namespace FENTATRA.House.Core.Graphs.Value
                     sb.Add(root.NodeName);
                     // An unset checkpoint saves starting values, so progress under it is discarded
                     // on load.
-                    sb.Add(root.InitValue.ToString());
+                    sb.Add(root.InitValue.ToString(CultureInfo.InvariantCulture));
                 }
             }
 
