@@ -175,6 +175,14 @@ namespace Tests
             StartMenu();
             Assert.Equal("EN", LocalisationManager.Instance().LanguageTitle());
             Assert.Equal("EN", JsonUtility.FromJson<GlobalSettingsManager.SaveGlobalSettings>(PersistenceHelper.loadData(file, out found)).language);
+
+            // A write that was cut off before its first line leaves an empty file.
+            File.WriteAllText(file, "");
+            Host.Reset();
+            Host.PersistentDataPath = folder;
+            StartMenu();
+            Assert.Equal("EN", LocalisationManager.Instance().LanguageTitle());
+            Assert.Equal(1920, GlobalSettingsManager.Instance().CurrentGlobalSettings.QualitySettings.Resolution.Width);
         }
 
         [Fact]

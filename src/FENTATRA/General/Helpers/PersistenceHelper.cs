@@ -74,8 +74,8 @@ namespace FENTATRA.General.Helpers
             string hash = sreader.ReadLine ();
             string data = sreader.ReadToEnd ();
             // The hash covers everything after the first line, so even whitespace changes in the
-            // data fail the check.
-            if (!hash.Equals (HashFunctions.SHA256stringToHash (data))) {
+            // data fail the check; an empty file has no hash line and fails it too.
+            if (hash == null || !hash.Equals (HashFunctions.SHA256stringToHash (data))) {
                 Logging.LogBugReport ("Hashes are not same! In LoadProfilesList, Incosistent data! Error.",
                     LoggingTagsEnum.ERROR, LoggingPriorityEnum.ERROR);
             } 
