@@ -110,10 +110,12 @@ namespace Tests
                 Engine.Node<GameObjectSimpleRotation>(new { objectToMove = Engine.ObjectId("World"), anglePerSecond = 90f, invertDirection = true, space = Space.World, nodeDuration = 1f }),
                 Engine.Node<GameObjectSimpleRotation>(new { objectToMove = Engine.ObjectId("Self"), anglePerSecond = 90f, nodeDuration = 1f }),
                 Engine.Node<GameObjectLinearRotationByVectorVer3>(new { objectToRotate = Engine.ObjectId("Lever"), rotationEnd = new Vector3(0f, 0f, -30f), nodeDuration = 0.5f }),
-                Engine.Node<GameObjectRotationByValueGraph>(new { objectID = Engine.ObjectId("Dial"), rotateOnAxisX = true, valueNodeX = turn, rotationCurveX = AnimationCurve.Linear(0f, 0f, 1f, 0.5f), atEndSetFinalValues = false, nodeDuration = 0.5f })));
+                Engine.Node<GameObjectRotationByValueGraph>(new { objectID = Engine.ObjectId("Dial"), rotateOnAxisX = true, valueNodeX = turn, rotationCurveX = AnimationCurve.Linear(0f, 0f, 1f, 0.5f), atEndSetFinalValues = false, nodeDuration = 0.5f }),
+                Engine.Node<GameObjectLinearRotationByVectorVer2>(new { objectToRotate = Engine.ObjectId("Flap"), rotationPhaseCurve = AnimationCurve.Linear(0f, 0f, 1f, 0.5f), atEndSetFinalValues = false, nodeDuration = 0.5f })));
             Quaternion tilt = Quaternion.Euler(90f, 0f, 0f);
-            Transform world = Thing("World"), self = Thing("Self"), lever = Thing("Lever"), dial = Thing("Dial");
+            Transform world = Thing("World"), self = Thing("Self"), lever = Thing("Lever"), dial = Thing("Dial"), flap = Thing("Flap");
             world.rotation = self.rotation = tilt;
+            flap.rotation = Quaternion.Euler(0f, 0f, -10f);
 
             Engine.Signal(room, "turn");
             Host.RunSeconds(1.1f);
@@ -122,6 +124,7 @@ namespace Tests
             Near(tilt * Quaternion.Euler(0f, 90f, 0f), self, 3f);
             Near(Quaternion.Euler(0f, 0f, -30f), lever, 1f);
             Near(Quaternion.Euler(40f, 0f, 0f), dial, 1f);
+            Near(Quaternion.Euler(0f, 0f, -5f), flap, 1f);
         }
 
         [Fact]

@@ -76,9 +76,10 @@ namespace FENTATRA.House.Core.Graphs.Logic
 
             if (rotatingObject != null)
             {
-                // eulerAngles returns angles in 0..360, so a target of -10 from 350 sweeps 360
-                // degrees backward rather than 20.
+                // eulerAngles returns angles in 0..360, so each start angle is taken within half a
+                // turn of its target: a target of 0 from 350 turns 10 degrees, not 350 backward.
                 startObjectRotation = rotatingObject.transform.localRotation.eulerAngles;
+                startObjectRotation = rotationEnd - new Vector3(Mathf.DeltaAngle(startObjectRotation.x, rotationEnd.x), Mathf.DeltaAngle(startObjectRotation.y, rotationEnd.y), Mathf.DeltaAngle(startObjectRotation.z, rotationEnd.z));
                 // The target is absolute and always local; the start rotation is ignored when the
                 // final value is set.
                 endObjectRotation = rotationEnd;
