@@ -136,6 +136,16 @@ namespace Tests
             Assert.Equal("Vypnuto", Shown(o.Shadows));
             Assert.Equal(0.5f, o.Sfx.value);
             Assert.Equal(-80f, Mixer("musicVol"), 3);
+
+            // With no profile loaded the panel still opens without an error.
+            ProfileManager.Instance().DeactivateCurrentProfile();
+            StringWriter errors = new StringWriter();
+            TextWriter oldError = System.Console.Error;
+            System.Console.SetError(errors);
+            o.Handler.gameObject.SetActive(false);
+            o.Handler.gameObject.SetActive(true);
+            System.Console.SetError(oldError);
+            Assert.Equal("", errors.ToString());
         }
 
         [Fact]

@@ -105,7 +105,7 @@ namespace FENTATRA.House.Core.UI
 
                 switcherScale.value = GlobalSettingsManager.Instance().CurrentGlobalSettings.uiScaleValue;
             }
-            if(ProfileManager.Instance().CurrentProfile.IsSetProfileDataFlagNonSynchronize(ProfileContainer.ProfileDataNonSynchronize.HINT))
+            if(ProfileManager.Instance().CurrentProfile != null && ProfileManager.Instance().CurrentProfile.IsSetProfileDataFlagNonSynchronize(ProfileContainer.ProfileDataNonSynchronize.HINT))
             {
                 initHintEnabledSwitcher("ON", switcherChangeHintEnable);
             }
