@@ -60,6 +60,8 @@ namespace Tests
             {
                 slider = Slider(stage, -2.5f);
                 Engine.Tell(slider, "zoneEventReceivers", stage, 7);
+                // A second collider, behind the slider's own, that passes the gate after it.
+                Box("Tail", new Vector3(-3.1f, 0f, 0f), new Vector3(0.2f, 1f, 1f)).transform.SetParent(slider.transform);
                 BaseZone gate = Box("Gate", Vector3.zero, new Vector3(0.4f, 1f, 1f), "Zone").gameObject.AddComponent<TriggerZone>();
                 Box("Elsewhere", new Vector3(1f, 0f, 0f), new Vector3(0.4f, 1f, 1f), "Zone").gameObject.AddComponent<TriggerZone>();
                 BaseZone notch = Box("Notch", new Vector3(2f, 0f, 0f), Vector3.one, "Zone").gameObject.AddComponent<SnapZone>();
@@ -75,6 +77,7 @@ namespace Tests
             InOrder(told, "IEnterZoneHandlerActionObject Gate", "IEnterTriggerZone Gate Slider", "IExitZoneHandlerActionObject Gate",
                 "IExitTriggerZone Gate Slider", "IEnterZoneHandlerActionObject Notch", "IEndSnappingHandlerActionObject Slider");
             Assert.DoesNotContain(told.Events, e => e.Contains("Elsewhere"));
+            Assert.Single(told.Events, "IExitZoneHandlerActionObject Gate");
             Assert.True(slider.enabled);
         }
 

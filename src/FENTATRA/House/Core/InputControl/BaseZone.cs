@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using FENTATRA.General.Helpers;
 using UnityEngine;
 
@@ -13,6 +14,22 @@ namespace FENTATRA.House.Core.InputControl{
         private Collider colliderComponent;
         public Collider ColliderComponent {
             get { return colliderComponent; }
+        }
+
+        /// <summary>
+        /// The colliders of each handler that are in the zone: a handler enters with its first and
+        /// leaves with its last. One switched off inside sends no exit, so it is dropped here.
+        /// </summary>
+        private Dictionary<IBaseZoneInterface, HashSet<Collider>> collidersInside = new Dictionary<IBaseZoneInterface, HashSet<Collider>>();
+
+        private HashSet<Collider> CollidersInside(IBaseZoneInterface handler) {
+            HashSet<Collider> inside;
+            if (!collidersInside.TryGetValue(handler, out inside)) {
+                inside = new HashSet<Collider>();
+                collidersInside.Add(handler, inside);
+            }
+            inside.RemoveWhere(c => c == null || !c.enabled || !c.gameObject.activeInHierarchy);
+            return inside;
         }
 
         /// <summary>
@@ -32,7 +49,7 @@ namespace FENTATRA.House.Core.InputControl{
             IBaseZoneInterface enterHandler = other.GetComponent<IBaseZoneInterface>();
             if (enterHandler == null)
                 enterHandler = other.gameObject.FindFirstParentComponent<IBaseZoneInterface>();
-            if (enterHandler != null){
+            if (enterHandler != null && CollidersInside(enterHandler).Add(other) && collidersInside[enterHandler].Count == 1){
                 enterHandler.EnterZone(this, GetDelegateEnter(other.gameObject), GetDelegateUpdate(other.gameObject), GetDelegateFixedUpdate(other.gameObject));
             }
         }
@@ -44,6 +61,8 @@ namespace FENTATRA.House.Core.InputControl{
             if (exitHandler == null)
                 exitHandler = other.gameObject.FindFirstParentComponent<IBaseZoneInterface>();
             if (exitHandler != null)
+                CollidersInside(exitHandler).Remove(other);
+            if (exitHandler != null && collidersInside[exitHandler].Count == 0)
             {
                 exitHandler.ExitZone(this, GetDelegateExit(other.gameObject));
             }
