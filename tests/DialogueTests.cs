@@ -26,6 +26,7 @@ namespace Tests
         static AudioSource Voice;
         static ValueNode Talked;
         static Image SkipFill, Left, Right;
+        static List<Kronika.KronikaDescriptor> Chronicle;
 
         /// <summary>A speaker with a voice, a two-line dialogue, the subtitles panel and the hold-to-skip fill.</summary>
         static void BuildDialogue()
@@ -154,12 +155,13 @@ namespace Tests
                 return page;
             });
             Kronika kronika = Add<Kronika>("Kronika", null);
+            Scene.Managers.AddComponent<UIPanelsManager>();
             GameObject ui = Add<RectTransform>("KronikaUI", null).gameObject;
             Add<RectTransform>("Content", ui.transform);
             KronikaReparent reparent = kronika.gameObject.AddComponent<KronikaReparent>();
             Host.SetField(reparent, "SetThis", ui);
             Host.SetField(reparent, "UnderThis", Add<RectTransform>("KronikaHolder", Scene.Ui).gameObject);
-            var scenes = new List<Kronika.KronikaDescriptor>();
+            var scenes = Chronicle = new List<Kronika.KronikaDescriptor>();
             for (int i = 0; i < 9; i++)
             {
                 KronikaDescriptorWithAudio voice = Asset<KronikaDescriptorWithAudio>("Voice" + i);
@@ -209,6 +211,23 @@ namespace Tests
             Assert.Equal("Video0", video.GetComponent<VideoPlayer>().clip.name);
             Assert.Equal("Voice0", voice.clip.name);
             Assert.True(voice.isPlaying);
+
+            // The voice's language changed in the pause menu: the new voice goes on where the old one was paused.
+            Animator pauseAnimator = GameObject.Find("PausePanel").GetComponent<Animator>();
+            pauseAnimator.Play("Closed");
+            Host.RunSeconds(0.2f);
+            PauseManager.Instance().Pause();
+            KronikaDescriptorWithAudio czech = Asset<KronikaDescriptorWithAudio>("Voice0CZ");
+            czech.audio = Clip<AudioClip>("Voice0CZ", 1f);
+            Chronicle[0].kronikDescriptorAudi.currentKronDescriptor = czech;
+            pauseAnimator.Play("Opened");
+            Host.RunFrames(2);
+            PauseManager.Instance().Pause();
+            pauseAnimator.Play("Closed");
+            Host.RunFrames(3);
+            Assert.Equal("Voice0CZ", voice.clip.name);
+            Assert.True(voice.isPlaying);
+            Assert.True(voice.time > 0.2f, "resumed at " + voice.time);
 
             Host.RunSeconds(0.1f);
             Tap();

@@ -25,7 +25,21 @@ namespace UnityEngine
         bool playing;
         bool paused;
 
-        public AudioClip clip { get { return clipValue; } set { clipValue = value; } }
+        // A new clip stops the one it replaces; it plays from its start.
+        public AudioClip clip
+        {
+            get { return clipValue; }
+            set
+            {
+                if (value != clipValue)
+                {
+                    playing = false;
+                    paused = false;
+                    position = 0f;
+                }
+                clipValue = value;
+            }
+        }
 
         public float volume { get { return volumeValue; } set { volumeValue = Mathf.Clamp01(value); } }
 

@@ -178,11 +178,11 @@ namespace FENTATRA.House.Core.CustomBehaviour
                     rightArrowZoneImage.raycastTarget = true;
 
                     // Resume the voice from the saved fraction, clamped to the clip length; time
-                    // is set before the clip is assigned.
+                    // is set after the clip is assigned, as a new clip starts from its beginning.
                     float elapsedPhase = Mathf.Clamp(this.elapsedPhase * kronikaScenes[currentSceneIndex].kronikDescriptorAudi.currentKronDescriptor.audio.length, 0, kronikaScenes[currentSceneIndex].kronikDescriptorAudi.currentKronDescriptor.audio.length);
 
-                    dabbingScene.time = elapsedPhase;
                     dabbingScene.clip = kronikaScenes[currentSceneIndex].kronikDescriptorAudi.currentKronDescriptor.audio;
+                    dabbingScene.time = elapsedPhase;
                     dabbingScene.Play();
                 }
                 else if (gameState == PauseManager.GameState.Paused)
