@@ -137,13 +137,14 @@ namespace Tests
             Assert.Equal(0.5f, o.Sfx.value);
             Assert.Equal(-80f, Mixer("musicVol"), 3);
 
-            // With no profile loaded the panel still opens without an error.
+            // With no profile loaded the panel still opens and its hint switch turns without an error.
             ProfileManager.Instance().DeactivateCurrentProfile();
             StringWriter errors = new StringWriter();
             TextWriter oldError = System.Console.Error;
             System.Console.SetError(errors);
             o.Handler.gameObject.SetActive(false);
             o.Handler.gameObject.SetActive(true);
+            o.Hint.switchGraphicQualityRight();
             System.Console.SetError(oldError);
             Assert.Equal("", errors.ToString());
         }

@@ -269,7 +269,8 @@ namespace FENTATRA.House.Core.UI
 
         /// <summary>
         /// Index 0 turns hints on and 1 turns them off. Any other index keeps them on. The hint
-        /// flag is stored in the profile, not in the global settings.
+        /// flag is stored in the profile, not in the global settings, so with no profile loaded
+        /// nothing is stored.
         /// </summary>
         void changeHintValue(int value)
         {
@@ -282,8 +283,11 @@ namespace FENTATRA.House.Core.UI
             {
                 hintEnabled = false;
             }
-            ProfileManager.Instance().CurrentProfile.SetBitOnProfileDataFlagNonSynchronize(ProfileContainer.ProfileDataNonSynchronize.HINT, hintEnabled);
-            ProfileManager.Instance().saveProfile(null);
+            if (ProfileManager.Instance().CurrentProfile != null)
+            {
+                ProfileManager.Instance().CurrentProfile.SetBitOnProfileDataFlagNonSynchronize(ProfileContainer.ProfileDataNonSynchronize.HINT, hintEnabled);
+                ProfileManager.Instance().saveProfile(null);
+            }
 
             // The in-game hint button is updated only outside the main menu.
             if (!mainMenuScene)
